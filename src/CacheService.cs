@@ -120,9 +120,9 @@ namespace SimpleCacheLib
         /// <returns>是否存在</returns>
         public bool Exists(string Key)
         {
-            var retVal = cacheManager.GetData(Key) as CacheEntry;
+            var retVal = cacheManager.Contains(Key);
 
-            if (retVal != null)
+            if (retVal)
                 return true;
 
             return false;

@@ -23,6 +23,7 @@ namespace Microsoft.Practices.EnterpriseLibrary.Caching
         void Add(string key, object value, CacheItemPriority scavengingPriority, ICacheItemRefreshAction refreshAction, params ICacheItemExpiration[] expirations);
         void Remove(string key);
         object GetData(string key);
+        bool Contains(string key);
     }
 
     public static class CacheFactory
@@ -90,6 +91,15 @@ namespace Microsoft.Practices.EnterpriseLibrary.Caching
                 foreach (var expiration in item.Expirations)
                     expiration.Notify();
                 return item.Value;
+            }
+        }
+
+        public bool Contains(string key)
+        {
+            lock (items)
+            {
+                CacheItem item;
+                return items.TryGetValue(key, out item) && !item.Expirations.Any(e => e.HasExpired());
             }
         }
     }

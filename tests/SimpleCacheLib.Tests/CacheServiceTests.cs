@@ -68,7 +68,9 @@ namespace SimpleCacheLib.Tests
             Assert.True(cache.Exists("absolute") && cache.Exists("sliding") && cache.Exists("file"));
             File.WriteAllText(file, "changed");
             File.SetLastWriteTimeUtc(file, DateTime.UtcNow.AddMinutes(1));
-            Thread.Sleep(4000);
+            Thread.Sleep(2000);
+            Assert.True(cache.Exists("sliding"));
+            Thread.Sleep(2000);
             Assert.Null(cache.Get("absolute"));
             Assert.Null(cache.Get("sliding"));
             Assert.Null(cache.Get("file"));

@@ -36,8 +36,7 @@ namespace SimpleCacheLib
             BinaryFormatter binForm = new BinaryFormatter();
             memStream.Write(arrBytes, 0, arrBytes.Length);
             memStream.Seek(0, SeekOrigin.Begin);
-            object obj = (object)binForm.Deserialize(memStream);
-            return obj;
+            return binForm.Deserialize(memStream);
         }
     }
 }

@@ -120,12 +120,7 @@ namespace SimpleCacheLib
         /// <returns>是否存在</returns>
         public bool Exists(string Key)
         {
-            var retVal = cacheManager.Contains(Key);
-
-            if (retVal)
-                return true;
-
-            return false;
+            return cacheManager.Contains(Key);
         }
         
     }
